@@ -296,7 +296,7 @@ public class CharacterAvatar : MonoBehaviour {
 
 
 
-	public enum StartingState { Avatar, Customer, Hybrid, Tutor }
+	public enum StartingState { Avatar, Customer, Hybrid, Tutor, Burger }
 	public StartingState startingState = StartingState.Hybrid;
 
 	public bool headDeviceOnStart = false;

@@ -374,7 +374,7 @@ public class Walker : MonoBehaviour
 	public void StartParanoidMode()
 	{
 		ignoreCollisions									= true;
-		if( avatar.initialStateCache != CharacterAvatar.State.Burger )
+		if( avatar.initialStateCache != CharacterAvatar.StartingState.Burger )
 		{
 			spawnTime										= Time.time;
 			// Checks the seller's attention every 15 s, the first time 15 s from now; Burger

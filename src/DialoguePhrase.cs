@@ -1,0 +1,5 @@
+// A caption page: who speaks and what.
+public struct DialoguePhrase {
+	public string name;
+	public string text;
+}

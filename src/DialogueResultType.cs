@@ -1,0 +1,6 @@
+// How well the proposed device matched.
+public enum DialogueResultType {
+	Perfect,
+	Good,
+	Bad
+}

@@ -1,0 +1,2 @@
+// Called when the customer is asked to wait.
+public delegate void DialogueSuspendedDelegate();

@@ -1,0 +1,10 @@
+// Stand-in for Unity's Behaviour (engine stand-in): a component that can be enabled or disabled.
+namespace UnityEngine {
+public class Behaviour : Component {
+	internal bool _enabled = true;
+	public bool enabled {
+		get { return _enabled; }
+		set { if (_enabled == value) return; _enabled = value; Host.EnabledChanged(this); }
+	}
+}
+}
