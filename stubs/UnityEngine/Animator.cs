@@ -1,5 +1,4 @@
-// Stand-in for Unity's Animator and AnimatorStateInfo, with a small RuntimeAnimatorController config
-// (engine stand-in): states with a length, loop and next state, triggers, and animation events per state.
+// Stand-in for Unity's Animator (engine stand-in): states of a small RuntimeAnimatorController config, triggers, animation events.
 using System;
 using System.Collections.Generic;
 
@@ -69,6 +68,7 @@ public class Animator : Behaviour {
 		return new AnimatorStateInfo(state, s == null ? 1f : s.length, t);
 	}
 
+	// a controller set after AddComponent still starts in its default state
 	internal override void EngineAwake() {
 		if (state == "" && runtimeAnimatorController != null && runtimeAnimatorController.defaultState != null)
 			Play(runtimeAnimatorController.defaultState, -1, 0f);
@@ -88,6 +88,7 @@ public class Animator : Behaviour {
 	}
 
 	internal override void Tick() {
+		EngineAwake();
 		TakeTrigger(false);
 		RuntimeAnimatorController.State s = Current;
 		float prev = fresh ? t - 1e-4f : t;

@@ -159,10 +159,10 @@ public static class Host {
 				foreach (Coroutine co in coroutines) if (ReferenceEquals(co.owner, c)) co.done = true;
 				invokes.RemoveAll(i => ReferenceEquals(i.owner, c));
 			}
-			if (comp != null) c.go.components.Remove(c);
+			if (!ReferenceEquals(comp, null)) c.go.components.Remove(c);
 		}
 		foreach (GameObject g in gos) g.destroyed = true;
-		if (go != null && go.transform._parent != null) go.transform._parent.children.Remove(go.transform);
+		if (!ReferenceEquals(go, null) && go.transform._parent != null) go.transform._parent.children.Remove(go.transform);
 	}
 	static void Subtree(Transform t, List<GameObject> gos, List<Component> all) {
 		gos.Add(t.go);

@@ -7,6 +7,8 @@ namespace UnityEngine {
 public class MonoBehaviour : Behaviour {
 	[NonSerialized] internal bool started, enabledState;
 
+	public static void print(object message) { Debug.Log(message); }
+
 	public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine, null); }
 	public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, Messages.NoArg); }
 	public Coroutine StartCoroutine(string methodName, object value) {

@@ -38,6 +38,5 @@ public class Object {
 		GameObject go = target as GameObject ?? (target as Component).go;
 		go.keepOnLoad = true;
 	}
-
 }
 }

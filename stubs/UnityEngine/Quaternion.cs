@@ -59,7 +59,7 @@ public struct Quaternion {
 		}
 		set { this = Euler(value); }
 	}
-	static float Wrap(float a) { a %= 360f; if (a < 0f) a += 360f; return a >= 360f ? 0f : a + 0f;   // no "-0.0" }
+	static float Wrap(float a) { a %= 360f; if (a < 0f) a += 360f; return a >= 360f ? 0f : a + 0f; }   // + 0f: no "-0.0"
 
 	public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 	public static Quaternion LookRotation(Vector3 forward, Vector3 up) {

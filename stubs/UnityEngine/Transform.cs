@@ -78,20 +78,14 @@ public class Transform : Component, IEnumerable {
 	}
 	public Transform FindChild(string name) { return Find(name); }
 
-	public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 	public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-	public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 	public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 		Vector3 d = worldPosition - position;
 		if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp);
 	}
-	public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-	public void Rotate(Vector3 eulerAngles, Space relativeTo) { Turn(Quaternion.Euler(eulerAngles), relativeTo); }
-	public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-	public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
 	public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-	public void Rotate(Vector3 axis, float angle, Space relativeTo) { Turn(Quaternion.AngleAxis(angle, axis), relativeTo); }
-	void Turn(Quaternion q, Space relativeTo) {
+	public void Rotate(Vector3 axis, float angle, Space relativeTo) {
+		Quaternion q = Quaternion.AngleAxis(angle, axis);
 		if (relativeTo == Space.Self) lr = lr * q; else rotation = q * rotation;
 	}
 }

@@ -1,5 +1,4 @@
-// Stand-in for Unity's WWW and WWWForm (engine stand-in): real HTTP through HttpClient; GAME_WWW_REDIRECT
-// sends every request to another base address, keeping the path and query.
+// Stand-in for Unity's WWW and WWWForm (engine stand-in): real HTTP via HttpClient; GAME_WWW_REDIRECT keeps path and query.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
