@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Reflection;
 using UnityEngine;
 
@@ -53,6 +54,12 @@ public class RegistryLoader : MonoBehaviour {
 				device.ParseData();
 		}
 
+		StartCoroutine(Loaded());
+	}
+
+	// Reports on the next frame, so the loading label shows this loader's message for a frame
+	IEnumerator Loaded() {
+		yield return null;
 		if(OnAssetsLoaded != null)
 			OnAssetsLoaded();
 	}

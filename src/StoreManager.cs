@@ -158,8 +158,11 @@ public class StoreManager : MonoBehaviour {
 		}
 	}
 
+	// A customer leaving unserved costs the satisfaction its mood set (Customer.exitDamage)
 	private void HandleCustomerLost(Customer customer) {
 		GetOutOfQueue(customer);
+		if(!customer.served && !scoreUI.gameOver)
+			scoreUI.SetHappyness(customer.exitDamage);
 	}
 
 	#endregion
@@ -210,6 +213,7 @@ public class StoreManager : MonoBehaviour {
 		scoreUI.SetHappyness(result.satisfaction);
 		customersManaged++;
 
+		current.served = true;
 		GetOutOfQueue(current);
 		current.GetOutOfStore();
 
