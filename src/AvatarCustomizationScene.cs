@@ -87,7 +87,7 @@ public static class AvatarCustomizationScene {
 		}
 	}
 
-	// A row of asset toggles in one group; gender toggles pick the gender, skin toggles the skin, the rest set parts
+	// A row of asset toggles in one group; gender toggles pick the gender, skin toggles (clicked) the skin, the rest set parts
 	static void AssetToggles(Transform widget, AssetType type, AssetGender gender, int count, int row, int group) {
 		GameObject[] icons = new GameObject[2];
 		if(type == AssetType.Gender)
@@ -106,7 +106,8 @@ public static class AvatarCustomizationScene {
 				a.genderIconCon = icons[1 - i];
 				t.onChange.Add(new EventDelegate(a, "SetGender"));
 			} else if(type == AssetType.Skin)
-				t.onChange.Add(new EventDelegate(a, "SetSkin"));
+				// On click, not on change: the init's ActivateToggle would reset the loaded body and legs
+				t.GetComponent<UIButton>().onClick.Add(new EventDelegate(a, "SetSkin"));
 		}
 	}
 

@@ -217,6 +217,7 @@ public class StoreLivingObjects : MonoBehaviour {
 			instance.headDeviceOnStart = true;
 			Walker w = instance.gameObject.AddComponent<Walker>();
 			w.walkAround = true;
+			w.SendMessage("AcquireNewTarget", UnityEngine.Random.Range(2, 5), SendMessageOptions.DontRequireReceiver);
 			instances.Add(instance);
 			
 			OnCustomerSpawned(instance.GetComponentInChildren<Customer>());

@@ -26,7 +26,8 @@ public class UIToggle : MonoBehaviour {
 	void OnEnable() { active.Add(this); }
 	void OnDisable() { active.Remove(this); }
 
+	// A checkbox (group 0) always flips; a group option turns off only when optionCanBeNone.
 	void OnClick() {
-		if (enabled && (!mValue || optionCanBeNone)) value = !mValue;
+		if (enabled && (!mValue || optionCanBeNone || group == 0)) value = !mValue;
 	}
 }
