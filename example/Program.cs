@@ -46,6 +46,7 @@ static class Program {
 			case "mouse": Host.MouseClick(int.Parse(a[1])); break;
 			case "key": Host.KeyPress((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); break;
 			case "swipe": Host.Swipe(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4]))); break;
+			case "drag": Host.Drag(Obj(a[1]), new Vector2(F(a[2]), F(a[3]))); break;
 			case "type": Host.Type(line.TrimStart().Substring(4).Trim().Trim('"')); break;
 			case "enter": if (TouchScreenKeyboard.visible) Host.SubmitKeyboard(); else Host.Type("\n"); break;
 			case "wait": Host.RunSeconds(F(a[1])); break;

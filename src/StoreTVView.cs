@@ -22,6 +22,7 @@ public static class StoreTVView {
 		DeviceDexMgr mgr = dex.gameObject.AddComponent<DeviceDexMgr>();
 		Transform pages = UIKit.Node(dex, "Pages").transform;
 		pages.gameObject.AddComponent<UICenterOnChild>();
+		pages.gameObject.AddComponent<BoxCollider>().size = new Vector3(1000f, 600f, 1f);	// dragged to turn the page
 		Transform info = UIKit.Node(pages, "0Info").transform, specs = UIKit.Node(pages, "1Specs", new Vector3(1000f, 0f, 0f)).transform;
 		mgr.deviceImage = UIKit.Texture(info, "Image", null, new Vector3(-300f, 0f, 0f));
 		mgr.deviceName = UIKit.Label(info, "Name", "", new Vector3(200f, 250f, 0f));

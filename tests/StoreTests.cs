@@ -300,7 +300,7 @@ public class StoreTests : GameTest
 		Assert.Equal((-1000f, true, false, true), (pages.localPosition.x, on("PrevButton"), on("NextButton"), toggle(1)));
 		Click("UI Root/TVPopup/DeviceDexPanel/0Toggle");
 		Assert.Equal((0f, false, true), (pages.localPosition.x, toggle(1), toggle(0)));
-		pages.GetComponent<UICenterOnChild>().CenterOn(pages.Find("1Specs"));	// where a drag settles
+		Host.Drag(pages.gameObject, new Vector2(-700f, 0f));	// settles on the nearer page
 		Assert.Equal((false, true), (on("NextButton"), toggle(1)));
 		Click("UI Root/TVPopup/DeviceDexPanel/PrevButton");
 		Assert.True(toggle(0));
@@ -384,5 +384,41 @@ public class StoreTests : GameTest
 		Assert.Equal(new[] { 0, 1 }, cs.Skip(1).Take(2).Select(Store.CustomerQueuePosition));
 		Assert.True(Host.RunUntil(() => cs[3] == null, 30f));
 		Assert.Equal(60, Store.scoreUI.satisfaction);
+	}
+
+	[Fact]
+	public void StorePropsSlidePunchBounceAndShowTheDownloadedAd()
+	{
+		var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		using (GameBackend.Backend.Start(port))
+		{
+			Environment.SetEnvironmentVariable("GAME_WWW_REDIRECT", "http://127.0.0.1:" + port + "/");
+			try { OpenStore(); }
+			finally { Environment.SetEnvironmentVariable("GAME_WWW_REDIRECT", null); }
+			Renderer slide = Find("Props/Monitor").GetComponent<Renderer>();
+			Assert.Equal(new Vector2(0f, 0.5f), slide.material.mainTextureOffset);
+			Host.RunSeconds(5f);	// a change every 4 s, sliding for 1 s
+			Assert.Equal(new Vector2(0.5f, 0.5f), slide.material.mainTextureOffset);
+
+			Transform pad = Find("Props/Xbox/Pad0").transform;
+			float y = pad.position.y;
+			Click("Props/Xbox");
+			Assert.True(Logged("[audio] sfx_xbox_achieve"));
+			Host.RunSeconds(0.3f);
+			Assert.NotEqual(y, pad.position.y);	// punched
+			Host.RunSeconds(2.5f);
+			Assert.Equal(y, pad.position.y, 3);
+
+			Click("Props/Speaker");
+			Assert.True(Find("Props/Speaker").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("bluetooth_speaaker_bounce"));
+			Host.RunSeconds(0.3f);
+			Assert.True(Logged("[audio] sfx_tunz_02"));
+
+			Renderer ad = Find("Props/AdPanel").GetComponent<Renderer>();
+			Assert.True(Host.RunUntil(() => ad.material.mainTexture != null && ad.material.mainTexture.width == 64, 10f, wallClock: true));
+		}
 	}
 }

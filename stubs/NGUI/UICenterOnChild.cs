@@ -9,4 +9,16 @@ public class UICenterOnChild : MonoBehaviour {
 		transform.localPosition = new Vector3(-p.x * s.x, -p.y * s.y, transform.localPosition.z);
 		if (onCenter != null) onCenter(target.gameObject);
 	}
+
+	// A drag moves the children sideways; on release the child nearest the origin is centred
+	void OnDrag(Vector2 delta) { transform.localPosition += new Vector3(delta.x, 0f, 0f); }
+
+	void OnPress(bool pressed) {
+		Transform nearest = null;
+		foreach (Transform child in transform)
+			if (!pressed && (nearest == null || Mathf.Abs(Offset(child)) < Mathf.Abs(Offset(nearest)))) nearest = child;
+		if (nearest != null) CenterOn(nearest);
+	}
+
+	float Offset(Transform child) { return transform.localPosition.x + child.localPosition.x * transform.localScale.x; }
 }

@@ -297,6 +297,19 @@ public static class Host {
 			}
 		});
 	}
+	// A one-finger drag across a UI object: NGUI's OnPress, OnDrag (pixels a frame), OnPress(false)
+	public static void Drag(GameObject target, Vector2 delta, int frames = 10) {
+		Collider col = target == null ? null : target.GetComponent<Collider>();
+		if (col == null || !col.enabled || !target.activeInHierarchy) {
+			Print("[input] drag ignored: " + (target == null ? "null" : target.name));
+			return;
+		}
+		Vector2 p = centre, step = delta / frames;
+		Action<string, object> send = (m, a) => { if (uiInputAllowed()) target.SendMessage(m, a, SendMessageOptions.DontRequireReceiver); };
+		Staged(() => { Input.Press(p, 0); send("OnPress", true); });
+		for (int i = 0; i < frames; i++) Staged(() => { p += step; Input.Move(p); send("OnDrag", step); });
+		Staged(() => { Input.Release(p, 0); send("OnPress", false); });
+	}
 	public static void MouseClick(int button) {
 		Vector2 p = centre;
 		Staged(() => Input.MouseDown(p, button));
