@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -20,13 +19,11 @@ public class AccountTests : GameTest, IDisposable
 		int port = FreePort();
 		server = GameBackend.Backend.Start(port);
 		Redirect(url = "http://127.0.0.1:" + port + "/");
-		typeof(DialogueSystem).GetProperty("tutorialEnabled").SetValue(null, false);	// static; a tutorial test may leave it on
 	}
 
 	public void Dispose() { server.Dispose(); Redirect(before); }
 
 	static void Redirect(string to) { Environment.SetEnvironmentVariable("GAME_WWW_REDIRECT", to); }
-	static int FreePort() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; }
 	static UserDataSync A { get { return UserDataSync.syncAgent; } }
 
 	// starts a call and runs frames until its callback

@@ -13,7 +13,6 @@ public class AvatarTests : GameTest
 	const string Female = "{\"gender\": \"Female\", \"skin\": \"Dark\", \"hair\": 2, \"head\": 3, \"body\": 1, \"legs\": 2, \"eyes\": 2, \"eyesColorIndex\": 3, "
 		+ "\"nose\": 4, \"mouth\": 5, \"glasses\": 1, \"glassesMaterialIndex\": 2, \"username\": \"Bea\"}";
 
-	public AvatarTests() { MainScreenTests.SetTutorial(false); }
 
 	static CharacterAvatar Avatar() { return GameObject.FindWithTag("Avatar").GetComponent<CharacterAvatar>(); }
 	static string SavedFile { get { return Registry.SAVE_PATH + "avatars/default.json"; } }

@@ -9,8 +9,6 @@ using static StoreTests;
 
 public class DialogueTests : GameTest
 {
-	public DialogueTests() { typeof(DialogueSystem).GetProperty("tutorialEnabled").SetValue(null, false); }
-
 	static void Wants(Customer c, string model)
 	{
 		typeof(Customer).GetField("_wantedDevice", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, Array.FindIndex(Registry.devices, d => d.modelName == model));

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -28,7 +30,12 @@ public abstract class GameTest
 		if (Directory.Exists(DataPath))
 			Directory.Delete(DataPath, true);
 		Host.Reset();
+		SetTutorial(false);	// a static of the game; a tutorial test may leave it on
 	}
+
+	protected static void SetTutorial(bool on) { typeof(DialogueSystem).GetProperty("tutorialEnabled").SetValue(null, on); }
+
+	protected static int FreePort() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; }
 
 	/// <summary>Starts the game as the player does and runs it until the main screen is up.</summary>
 	protected static void BootToMainScreen()

@@ -9,9 +9,6 @@ using Xunit;
 
 public class MainScreenTests : GameTest
 {
-	public MainScreenTests() { SetTutorial(false); }
-
-	internal static void SetTutorial(bool on) { typeof(DialogueSystem).GetProperty("tutorialEnabled").SetValue(null, on); }
 	internal static void LogIn(string name) { PlayerPrefs.SetString("loginToken", "tok"); PlayerPrefs.SetString("loginUsername", name); }
 	internal static bool Reach(string level) { return Host.RunUntil(() => Application.loadedLevelName == level, 10f); }
 	static SettingsPopup[] Popups() { return Find("UI Root").GetComponentsInChildren<SettingsPopup>(); }

@@ -8,8 +8,6 @@ using Xunit;
 
 public class StoreTests : GameTest
 {
-	public StoreTests() { typeof(DialogueSystem).GetProperty("tutorialEnabled").SetValue(null, false); }
-
 	internal static StoreManager Store { get { return StoreManager.instance; } }
 	internal static DialogueSystem Dialogue { get { return Store.dialogueSystem; } }
 	internal static string Caption { get { return Find("Caption").GetComponent<UILabel>().text; } }
@@ -389,10 +387,7 @@ public class StoreTests : GameTest
 	[Fact]
 	public void StorePropsSlidePunchBounceAndShowTheDownloadedAd()
 	{
-		var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
+		int port = FreePort();
 		using (GameBackend.Backend.Start(port))
 		{
 			Environment.SetEnvironmentVariable("GAME_WWW_REDIRECT", "http://127.0.0.1:" + port + "/");

@@ -14,9 +14,10 @@ public class UICenterOnChild : MonoBehaviour {
 	void OnDrag(Vector2 delta) { transform.localPosition += new Vector3(delta.x, 0f, 0f); }
 
 	void OnPress(bool pressed) {
+		if (pressed) return;
 		Transform nearest = null;
 		foreach (Transform child in transform)
-			if (!pressed && (nearest == null || Mathf.Abs(Offset(child)) < Mathf.Abs(Offset(nearest)))) nearest = child;
+			if (nearest == null || Mathf.Abs(Offset(child)) < Mathf.Abs(Offset(nearest))) nearest = child;
 		if (nearest != null) CenterOn(nearest);
 	}
 

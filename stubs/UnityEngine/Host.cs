@@ -272,12 +272,15 @@ public static class Host {
 	static void Staged(Action input) { stagedInput = input; Frame(); }
 	static Vector2 centre { get { return new Vector2(Screen.width / 2f, Screen.height / 2f); } }
 
-	public static void Click(GameObject target) {
+	// A gesture on an object needs an enabled collider on it, active in hierarchy
+	static bool Reachable(GameObject target, string gesture) {
 		Collider col = target == null ? null : target.GetComponent<Collider>();
-		if (col == null || !col.enabled || !target.activeInHierarchy) {
-			Print("[input] click ignored: " + (target == null ? "null" : target.name));
-			return;
-		}
+		if (col != null && col.enabled && target.activeInHierarchy) return true;
+		Print("[input] " + gesture + " ignored: " + (target == null ? "null" : target.name));
+		return false;
+	}
+	public static void Click(GameObject target) {
+		if (!Reachable(target, "click")) return;
 		bool ui = target.layer == LayerMask.NameToLayer("UI");
 		Camera cam = Camera.main;
 		Vector2 p = ui || cam == null ? centre : (Vector2)cam.WorldToScreenPoint(target.transform.position);
@@ -299,11 +302,7 @@ public static class Host {
 	}
 	// A one-finger drag across a UI object: NGUI's OnPress, OnDrag (pixels a frame), OnPress(false)
 	public static void Drag(GameObject target, Vector2 delta, int frames = 10) {
-		Collider col = target == null ? null : target.GetComponent<Collider>();
-		if (col == null || !col.enabled || !target.activeInHierarchy) {
-			Print("[input] drag ignored: " + (target == null ? "null" : target.name));
-			return;
-		}
+		if (!Reachable(target, "drag")) return;
 		Vector2 p = centre, step = delta / frames;
 		Action<string, object> send = (m, a) => { if (uiInputAllowed()) target.SendMessage(m, a, SendMessageOptions.DontRequireReceiver); };
 		Staged(() => { Input.Press(p, 0); send("OnPress", true); });
