@@ -26,15 +26,17 @@ static class Program {
 			TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 			string line;
 			while (!done && !Host.quitRequested && (line = input.ReadLine()) != null) Run(line);
-			return;
+		} else {
+			// at a terminal the game goes on while a command is typed
+			BlockingCollection<string> lines = new BlockingCollection<string>();
+			new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+			while (!done && !Host.quitRequested && !lines.IsCompleted) {
+				string line;
+				if (lines.TryTake(out line)) Run(line); else Host.Frame();
+			}
 		}
-		// at a terminal the game goes on while a command is typed
-		BlockingCollection<string> lines = new BlockingCollection<string>();
-		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
-		while (!done && !Host.quitRequested && !lines.IsCompleted) {
-			string line;
-			if (lines.TryTake(out line)) Run(line); else Host.Frame();
-		}
+		// quit and the end of the input close the game, which writes PlayerPrefs
+		if (!Host.quitRequested) Application.Quit();
 	}
 
 	static void Run(string line) {

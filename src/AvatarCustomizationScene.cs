@@ -23,8 +23,9 @@ public static class AvatarCustomizationScene {
 	static readonly string[] CATEGORIES = { "Gender", "Skin", "Head", "Body", "Hair", "Eyes", "Nose", "Mouth", "Glasses" };
 
 	public static void Build() {
-		// The avatar on its stand; the stand also holds the tornado of the gender change
-		Transform stage = UIKit.Node(null, "AvatarStage", new Vector3(1.2f, -1.4f, 5f)).transform;
+		// The avatar on its stand near z 0 (the stars of hair and glasses stand at z -0.5, in front
+		// of the face); the stand also holds the tornado of the gender change
+		Transform stage = UIKit.Node(null, "AvatarStage", new Vector3(1.2f, -1.4f, 0f)).transform;
 		ParticleSystem tornado = UIKit.Node(stage, "Tornado").AddComponent<ParticleSystem>();
 		tornado.playOnAwake = tornado.loop = false;
 		tornado.duration = 1.5f;
@@ -36,6 +37,8 @@ public static class AvatarCustomizationScene {
 
 		UIRoot uiRoot = UIKit.Root(true);
 		Transform root = uiRoot.transform;
+		// The camera stands 5 units in front of the avatar
+		root.position = new Vector3(0f, 0f, -5f);
 		LoadingScene.AddSceneLoader();
 		AvatarCustomizationCtrl ctrl = UIKit.Node(null, "AvatarCustomizationCtrl").AddComponent<AvatarCustomizationCtrl>();
 		ctrl.uiRoot = uiRoot;

@@ -130,6 +130,9 @@ public static class LoadingScene {
 			SalePopup s = p.AddComponent<SalePopup>();
 			s.jappoSun = UIKit.Sprite(p.transform, "Sun", "sale_sun", Vector3.zero, 900, 900).gameObject;
 			s.lumiaModelUIT = UIKit.Texture(p.transform, "DeviceImage", null);
+			TweenScale grow = s.lumiaModelUIT.gameObject.AddComponent<TweenScale>();
+			grow.from = Vector3.zero;
+			grow.duration = 0.5f;
 			s.lumiaModelUIL = UIKit.Label(p.transform, "Title", "saleTitle", new Vector3(0f, 300f, 0f), true, true);
 		}).GetComponent<SalePopup>();
 

@@ -263,6 +263,8 @@ public class StoreLivingObjects : MonoBehaviour {
 		// Thieves spawn at their own points and do not go through the entrance.
 		if (instance.gender != CharacterAvatar.Gender.Thief)
 			w.EnterStore();
+		else
+			w.SendMessage("AcquireNewTarget", UnityEngine.Random.Range(2, 5), SendMessageOptions.DontRequireReceiver);
 		
 		instances.Add(instance);
 		

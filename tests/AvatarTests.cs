@@ -151,6 +151,9 @@ public class AvatarTests : GameTest
 		Click("UI Root/Categories/CategoryHair");
 		Click("UI Root/Assets/HairFemaleTab/Hair4");	// a style with an accessory
 		Assert.Equal(4, av.hairIndex);
+		Vector3 stars = Host.Find("AV-Custom-Particles(Clone)").transform.position, seen = Camera.main.WorldToViewportPoint(stars);
+		Assert.True(seen.z > 0f && seen.x > 0f && seen.x < 1f && seen.y > 0f && seen.y < 1f, "stars out of the camera's view");
+		Assert.True(Vector3.Distance(Camera.main.transform.position, stars) < Vector3.Distance(Camera.main.transform.position, av.head[0].bounds.center), "stars behind the face");
 		Renderer accessory = av.hairInstance.transform.Find("Accessory").GetComponent<Renderer>();
 		int colour = av.hairAccessoryColor;
 		Color tint = accessory.material.GetColor("_TintColor");

@@ -177,6 +177,13 @@ public class StoreTests : GameTest
 		Assert.Equal(94, Store.scoreUI.score);	// one question of three, first proposal
 		Host.RunFrames(2);
 		Assert.Equal(4, Store.storeLivingObjects.instances.Count);	// three prewarmed, the first comes in
+		Customer next = Customers().First(c => !c.GetComponent<Walker>().exiting);
+		Enqueue(next);
+		WalkTo(next, WaypointSystem.QUEUE[0]);
+		Tap(next);
+		Choose("Propose " + next.wantedDevice.modelName);	// a row the list left hidden takes no click
+		Assert.True(Logged("[input] click ignored: Propose " + next.wantedDevice.modelName));
+		Assert.Equal((94, 1f), (Store.scoreUI.score, Alpha("ActionButtons")));
 	}
 
 	[Fact]
@@ -190,7 +197,8 @@ public class StoreTests : GameTest
 		Enqueue(Customers().Last());
 		Assert.Equal(3, Store.queueLen);
 		Assert.True(Store.IsCustomerWaitingForQueue(Customers().Last()));
-		WalkTo(cs[2], WaypointSystem.QUEUE[2]);
+		foreach (Customer c in cs)
+			WalkTo(c, WaypointSystem.QUEUE[Store.CustomerQueuePosition(c)]);
 		Store.scoreUI.AddScore(40);
 		Store.scoreUI.SetHappyness(-30);
 		Store.customersManaged = 6;
@@ -210,6 +218,8 @@ public class StoreTests : GameTest
 		Assert.Equal(count, Customers().Length);
 		Customer[] queue = Enumerable.Range(0, 3).Select(i => Customers().Single(c => Store.CustomerQueuePosition(c) == i)).ToArray();
 		Assert.Equal(names, queue.Select(c => c.name));	// in their slots again
+		Host.RunSeconds(5f);
+		Assert.True(Enumerable.Range(0, 3).All(i => At(queue[i], WaypointSystem.QUEUE[i])), "restored queue left the counter");
 		Assert.Equal(new[] { true, false, false }, queue.Select(c => c.GetComponentInChildren<CapsuleCollider>().enabled));
 	}
 
@@ -303,6 +313,9 @@ public class StoreTests : GameTest
 		Click("UI Root/TVPopup/DeviceDexPanel/PrevButton");
 		Assert.True(toggle(0));
 		Click("UI Root/TVPopup/CloseButton");
+		Click("UI Root/TVPopup/DeviceDexPanel/PrevButton");	// hidden with the TV: ignored
+		Click("UI Root/TVPopup/DeviceDexPanel/BackButton");
+		Assert.True(Logged("[input] click ignored: PrevButton") && Logged("[input] click ignored: BackButton"));
 		Assert.Equal(TVPopup.LumiapediaState.Closed, Store.tvPopup.currState);
 		Assert.True(CameraPanZoom.allow);
 		Assert.Equal(0, grid.childCount);
@@ -337,6 +350,18 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
+	public void AThiefWalksFromItsSpawnPointToAnotherThiefStand()
+	{
+		StoreLivingObjects living = OpenStore().storeLivingObjects;
+		int spawn = Registry.thiefSpawnPoints[0];
+		typeof(StoreLivingObjects).GetMethod("SpawnAvatar", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(CharacterAvatar), typeof(Vector3) }, null)
+			.Invoke(living, new object[] { living.thiefPrefab, Registry.storeWaypoints[spawn] });	// as Population spawns one
+		Customer thief = Customers().Single(c => c.GetComponent<CharacterAvatar>().gender == CharacterAvatar.Gender.Thief);
+		Assert.True(Host.RunUntil(() => thief.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("thief_walk"), 10f), "the thief never set off");
+		Assert.True(Host.RunUntil(() => WaypointSystem.THIEF_PAVILLIONS.Any(n => n != spawn && At(thief, n)), 120f), "the thief reached no other thief stand");
+	}
+
+	[Fact]
 	public void SalePopupShowsOnceTurnsItsSunAndClosesOnALateClick()
 	{
 		OpenStore();
@@ -347,6 +372,7 @@ public class StoreTests : GameTest
 		Assert.Equal(Registry.devices[1].deviceImage, popup.lumiaModelUIT.mainTexture);
 		Host.MouseClick(0);
 		Host.RunSeconds(3f);
+		Assert.Equal(Vector3.one, popup.lumiaModelUIT.transform.localScale);	// grown from zero
 		Assert.True(popup != null, "closed before 3 s");
 		Assert.InRange(popup.jappoSun.transform.eulerAngles.z, 85f, 95f);	// 30 degrees a second
 		Host.MouseClick(0);

@@ -8,6 +8,7 @@ using System.Net;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
 
@@ -57,14 +58,17 @@ namespace GameBackend {
 				var f = HttpUtility.ParseQueryString(rq.Url.Query.TrimStart('?') + "&" + body);
 				byte[] data;
 				string type = "text/plain; charset=utf-8", text = null;
-				if (page.EndsWith(".png")) {
+				if (Regex.IsMatch(page, "^(panel[abc]|avatar[0-9]+)[.]png$")) {	// the ad panels and the players' pictures
 					data = Png.Blank;
 					type = "image/png";
 				} else {
 					lock (users) text = Reply(page, f, rq.Url.Authority);
-					if (text == null)
+					if (text == null && page == "")	// the connection check's page
 						text = "game server stand-in: ok\n";
-					else if (text.StartsWith("{") || text.StartsWith("["))
+					else if (text == null) {
+						c.Response.StatusCode = 404;
+						text = "not found\n";
+					} else if (text.StartsWith("{") || text.StartsWith("["))
 						type = "application/json; charset=utf-8";
 					data = Encoding.UTF8.GetBytes(text);
 				}
@@ -77,7 +81,7 @@ namespace GameBackend {
 						+ (text == null ? type + " " + data.Length + " bytes" : text.Trim().Length > 120 ? text.Substring(0, 120) + "..." : text.Trim()));
 			}
 
-			// null: not an API page (the connection check page is served)
+			// null: not an API page
 			string Reply(string page, NameValueCollection f, string host) {
 				User u = Find(x => x.token == f["token"]);
 				string name = f["username"], email = f["email"], fbID = f["fbID"];

@@ -272,12 +272,19 @@ public static class Host {
 	static void Staged(Action input) { stagedInput = input; Frame(); }
 	static Vector2 centre { get { return new Vector2(Screen.width / 2f, Screen.height / 2f); } }
 
-	// A gesture on an object needs an enabled collider on it, active in hierarchy
+	// A gesture on an object needs an enabled collider on it, active in hierarchy; on the UI it must
+	// also show, as NGUI skips a widget whose alpha times those of the widgets and panels above is 0
 	static bool Reachable(GameObject target, string gesture) {
 		Collider col = target == null ? null : target.GetComponent<Collider>();
-		if (col != null && col.enabled && target.activeInHierarchy) return true;
+		if (col != null && col.enabled && target.activeInHierarchy && (target.layer != LayerMask.NameToLayer("UI") || Alpha(target.transform) > 0.001f)) return true;
 		Print("[input] " + gesture + " ignored: " + (target == null ? "null" : target.name));
 		return false;
+	}
+	static float Alpha(Transform t) {
+		if (t == null) return 1f;
+		UIWidget w = t.GetComponent<UIWidget>();
+		UIPanel p = t.GetComponent<UIPanel>();
+		return (w != null ? w.alpha : 1f) * (p != null ? p.alpha : 1f) * Alpha(t.parent);
 	}
 	public static void Click(GameObject target) {
 		if (!Reachable(target, "click")) return;
