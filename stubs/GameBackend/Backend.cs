@@ -85,15 +85,12 @@ namespace GameBackend {
 			string Reply(string page, NameValueCollection f, string host) {
 				User u = Find(x => x.token == f["token"]);
 				string name = f["username"], email = f["email"], fbID = f["fbID"];
+				string refused;
 				int n;
 				switch (page) {
 				case "registration.php":
-					if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(email))
-						return "error: username and email are required";
-					if (Find(x => Same(x.name, name)) != null)
-						return "error: username already taken";
-					if (Find(x => Same(x.email, email)) != null)
-						return "error: email already registered";
+					if ((refused = Refusal(name, email)) != null)
+						return "error: " + refused.Substring(4);
 					users.Add(u = new User { name = name, email = email });
 					return Account(u, host);
 				case "fb_registration.php":
@@ -102,12 +99,8 @@ namespace GameBackend {
 					if (Find(x => x.fbID == fbID && x != u) != null)
 						return "409|this social account is linked to another user";
 					if (u == null) {	// no valid token: a new account, else the social id is linked to the token's user
-						if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(email))
-							return "400|username and email are required";
-						if (Find(x => Same(x.name, name)) != null)
-							return "409|username already taken";
-						if (Find(x => Same(x.email, email)) != null)
-							return "409|email already registered";
+						if ((refused = Refusal(name, email)) != null)
+							return refused;
 						users.Add(u = new User { name = name, email = email });
 					}
 					u.fbID = fbID;
@@ -144,6 +137,17 @@ namespace GameBackend {
 						.Select(x => new Dictionary<string, object> { { "position", ++pos }, { "username", x.name }, { "score", x.score },
 							{ "img", x.fbID == "" ? "" : Picture(x, host) }, { "id_fb", x.fbID } }).ToList(), json);
 				}
+				return null;
+			}
+
+			// why no account can be made with this name and email, as "<status>|<reason>"; null: it can
+			string Refusal(string name, string email) {
+				if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(email))
+					return "400|username and email are required";
+				if (Find(x => Same(x.name, name)) != null)
+					return "409|username already taken";
+				if (Find(x => Same(x.email, email)) != null)
+					return "409|email already registered";
 				return null;
 			}
 
