@@ -14,7 +14,7 @@ public class Balloon : MonoBehaviour {
             if (value < 0)
                 iconCanvas.sprite = null;
             else
-                iconCanvas.sprite = null;
+                iconCanvas.sprite = Registry.balloonIcons[value];
         }
     }
 	
@@ -72,7 +72,9 @@ public class Balloon : MonoBehaviour {
         if (forbiddenBalloons.Contains(icon))
             return;
 
-        // Hiding first ensures only one of the talk or think shapes shows.
+        // An earlier timed balloon's hide is dropped, and hiding first ensures only one of the
+        // talk or think shapes shows.
+        StopAllCoroutines();
         HideBalloon();
 		switch(type){
 			case BalloonType.Talk:

@@ -79,6 +79,12 @@ public class DeviceStand : MonoBehaviour {
 		}
 	}
 
+	void OnDestroy() {
+		if (this.clickListener != null) {
+			this.clickListener.OnElementClicked -= HandleDeviceClicked;
+		}
+	}
+
 	public void SetDevice() {
 		// The upper bound of the integer Random.Range is exclusive, so any index in the registry
 		// can be picked.

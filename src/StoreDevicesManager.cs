@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 using UnityEngine;
 
@@ -49,7 +50,7 @@ public class StoreDevicesManager : MonoBehaviour
 	{
 		// Shuffles first so the removed device is a random present one; nothing is removed when
 		// none is present.
-		storeDevices.Sort((DeviceStand a, DeviceStand b) => UnityEngine.Random.Range(-1, 2));
+		storeDevices = storeDevices.OrderBy(d => Random.value).ToList();
 
 		for (int i = 0; i < storeDevices.Count; i++)
 		{
@@ -109,7 +110,7 @@ public class StoreDevicesManager : MonoBehaviour
 			{
 				// Scales from -50 at the threshold to -100 when all are gone, e.g. 10 stands with
 				// 6 missing gives -10*(1+3/7)*5, about -71.
-				StoreManager.instance.scoreUI.SetHappyness((int)((DAMAGE_AMOUNT) * (1F + (float)(loss - (float)DAMAGE_TRESHOLD) / (float)(devicesCount - (float)DAMAGE_TRESHOLD)) * 5));
+				StoreManager.instance.scoreUI.SetHappyness((int)((DAMAGE_AMOUNT) * (1F + (float)(loss - (float)DAMAGE_TRESHOLD) / Mathf.Max(1F, devicesCount - (float)DAMAGE_TRESHOLD)) * 5));
 			}
 		}
 	}

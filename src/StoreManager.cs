@@ -132,8 +132,7 @@ public class StoreManager : MonoBehaviour {
 		queue = new List<Customer>(savedQueue);
 		waiting.Clear();
 
-		// Restored queuers already stand on (or near) their slot: they walk straight to it, as a
-		// path from a node to itself would go through node 0
+		// Restored queuers already stand on (or near) their slot: they walk straight to it
 		for(int i = 0; i < queue.Count; i++)
 			queue[i].GetComponentInChildren<Walker>().ForcePath(new Queue<Vector3>(new Vector3[] { Registry.storeWaypoints[WaypointSystem.QUEUE[i]] }));
 

@@ -54,6 +54,7 @@ public static class StoreTVView {
 		UIGrid legend = UIKit.Node(list, "LegendGrid", new Vector3(250f, 250f, 0f)).AddComponent<UIGrid>();
 		legend.arrangement = UIGrid.Arrangement.Vertical;
 		legend.cellHeight = 35f;
+		legend.gameObject.AddComponent<UIScrollView>();
 		p.deviceEntryPrefab = UIKit.Prefab("DeviceListEntry", UIKit.UI, Entry);
 		p.legendEntryPrefab = UIKit.Prefab("LegendEntry", UIKit.UI, e => {
 			UIKit.Sprite(UIKit.Sprite(e.transform, "IconBg", "icon_bg", Vector3.zero, 30, 30).transform, "Icon", "", Vector3.zero, 24, 24);

@@ -144,8 +144,7 @@ public class TVPopup : MonoBehaviour
 			break;
 		case LumiapediaState.LumiaDex:
 			deviceListPanel.alpha = 0f;
-			// currentDevice is only assigned through SetCurrentDevice. The argument passed here is
-			// ignored by ShowDeviceDex, which uses the field.
+			// currentDevice is only assigned through SetCurrentDevice.
 			ShowDeviceDex(currentDevice);
 
 			break;
@@ -196,7 +195,7 @@ public class TVPopup : MonoBehaviour
 			lumiaDexMgr = GetComponentInChildren<DeviceDexMgr>();
 		}
 		
-		lumiaDexMgr.DeviceDexSetup(currentDevice);
+		lumiaDexMgr.DeviceDexSetup(device);
 		deviceDexPanel.alpha = 1f;
 	}
 
@@ -372,7 +371,7 @@ public class TVPopup : MonoBehaviour
 		}
 		
 		legendGrid.Reposition();
-		deviceGrid.GetComponent<UIScrollView>().ResetPosition();
+		legendGrid.GetComponent<UIScrollView>().ResetPosition();
 		
 		yield return new WaitForEndOfFrame();
 	}

@@ -378,7 +378,8 @@ public class Walker : MonoBehaviour
 		{
 			spawnTime										= Time.time;
 			// Checks the seller's attention every 15 s, the first time 15 s from now; Burger
-			// avatars skip this.
+			// avatars skip this. An earlier slot's check is replaced, not added to.
+			CancelInvoke("CheckSellerAttention");
 			InvokeRepeating("CheckSellerAttention", NEW_TARGET_INTERVAL_MAX, NEW_TARGET_INTERVAL_MAX);
 		}
 	}

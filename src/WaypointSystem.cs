@@ -425,7 +425,7 @@ public class WaypointSystem : MonoBehaviour
         // Example: end node three hops away has weight 3; each loop finds a neighbour with a lower
         // weight until weight 0, the start node, is reached.
         int currentWeight = weights[endNode];
-	    int nextNode = 0, i = 0;
+	    int nextNode = endNode, i = 0;
 
 	    //crawl the path weights to find a way to get to the starting node
 	    do

@@ -24,6 +24,8 @@ public class Xbox : MonoBehaviour {
 		Audio.manager.PlaySFX(isXbox == true ? "sfx_xbox_achieve" : "sfx_headphones_dubstep", isXbox == true ? 1.5f : .5f);
 		
 		animating = true;
+		// Only pad1's punch reports completion; without it the animation ends at the same time.
+		if(!punch || pad1 == null) Invoke("CompeteAnimation", 2.05f);
 		
 		if(pad0 != null){
 			if(punch) iTween.PunchPosition(pad0, iTween.Hash("time", 1.8f, "y", 0.25f, "space", Space.World));
@@ -31,8 +33,6 @@ public class Xbox : MonoBehaviour {
 		}
 		
 		if(pad1 != null){
-			// Only pad1's punch reports completion. If pad1 or punch is missing, animating stays
-			// true and later clicks are ignored.
 			if(punch) iTween.PunchPosition(pad1, iTween.Hash("delay", 0.05f, "time", 2f, "y", 0.25f, "space", Space.World, "oncompletetarget", this.gameObject, "oncomplete", "CompeteAnimation"));
 			if(isXbox) iTween.ShakeRotation(pad1, iTween.Hash("delay", 0.05f,"time", 1.5f, "z", 10f));
 		}

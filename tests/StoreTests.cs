@@ -88,6 +88,8 @@ public class StoreTests : GameTest
 		Assert.True(door.localPosition.z > 2f, "door still closed");
 		Assert.True(Host.RunUntil(() => Idle(c) && WaypointSystem.PAVILLIONS.Any(n => At(c, n)), 30f));
 		Assert.NotEmpty(c.avatar.NearDevices());	// a stand beside it
+		int stand = WaypointSystem.PAVILLIONS.First(n => At(c, n));
+		Assert.All(WaypointSystem.FindMeAPath(c.transform.position, stand), p => Assert.Equal(Registry.storeWaypoints[stand], p));	// already there
 		Host.RunSeconds(5f);
 		Assert.True(door.localPosition.z < 0.6f, "door still open");
 		living.objectsCount = 10;
@@ -113,6 +115,9 @@ public class StoreTests : GameTest
 		}
 		Assert.Equal(0, Store.CustomerQueuePosition(c));
 		WalkTo(c, WaypointSystem.QUEUE[0]);
+		Balloon balloon = c.GetComponentInChildren<Balloon>();
+		balloon.icon = 2;
+		Assert.Equal(Registry.balloonIcons[2], balloon.iconCanvas.sprite);
 		string[] looks = { "look_around", "look_devices", "look_devices_alt" };
 		Assert.True(Host.RunUntil(() => Customers().Any(x => looks.Any(l => x.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(l))), 40f));
 	}
@@ -255,6 +260,21 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
+	public void ThreeStandsInViewAllEmptyCostTheThresholdDamage()
+	{
+		OpenStore();
+		StoreDevicesManager manager = Find("StoreDevices").GetComponent<StoreDevicesManager>();
+		DeviceStand[] stands = manager.devices.Where(s => Utils.IsWithinVewport(Camera.main.WorldToViewportPoint(s.transform.position))).Take(3).ToArray();
+		Assert.True(Host.RunUntil(() => stands.All(s => s.devicePresent), 10f));
+		UnityEngine.Object.Destroy(manager);
+		new GameObject("ThreeStands").AddComponent<StoreDevicesManager>().devices = stands;
+		Host.RunSeconds(1f);
+		foreach (DeviceStand s in stands)
+			s.RemoveDevice();
+		Assert.True(Host.RunUntil(() => Store.scoreUI.satisfaction == 50, 4f));	// all three of three missing: -50
+	}
+
+	[Fact]
 	public void CustomersHintAndAnswerFromTheirDevicesData()
 	{
 		OpenStore();
@@ -300,6 +320,8 @@ public class StoreTests : GameTest
 		Assert.True((UserDataSync.syncAgent.achievementsV0 & AchievementsV0.TimeToStudy) != 0);
 		Assert.Equal((dev.modelName, dev.promoPoints, dev.techSpecs), (TV("DeviceDexPanel/Pages/0Info/Name").GetComponent<UILabel>().text,
 			TV("DeviceDexPanel/Pages/0Info/Description/Text").GetComponent<UILabel>().text, TV("DeviceDexPanel/Pages/1Specs/SpecsGrid/Text").GetComponent<UILabel>().text));
+		Store.tvPopup.ShowDeviceDex(Registry.devices[1]);
+		Assert.Equal(Registry.devices[1].modelName, TV("DeviceDexPanel/Pages/0Info/Name").GetComponent<UILabel>().text);
 		Transform pages = TV("DeviceDexPanel/Pages").transform;
 		Func<string, bool> on = b => TV("DeviceDexPanel/" + b).GetComponent<UIButton>().isEnabled;
 		Func<int, bool> toggle = i => TV("DeviceDexPanel/" + i + "Toggle").GetComponent<UIToggle>().value;
@@ -432,6 +454,11 @@ public class StoreTests : GameTest
 			Assert.NotEqual(y, pad.position.y);	// punched
 			Host.RunSeconds(2.5f);
 			Assert.Equal(y, pad.position.y, 3);
+			Find("Props/Xbox").GetComponent<Xbox>().punch = false;
+			Click("Props/Xbox");
+			Host.RunSeconds(2.5f);
+			Click("Props/Xbox");	// the shake alone ends too
+			Assert.Equal(3, Host.log.Count(l => l.Contains("[audio] sfx_xbox_achieve")));
 
 			Click("Props/Speaker");
 			Assert.True(Find("Props/Speaker").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("bluetooth_speaaker_bounce"));
