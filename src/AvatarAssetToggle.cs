@@ -383,6 +383,7 @@ public class AvatarAssetToggle : MonoBehaviour
             SetSkin();
         else
             SetAvatarPart();
+        gendering = false;
 
         yield return null;
     }
@@ -432,12 +433,12 @@ public class AvatarAssetToggle : MonoBehaviour
         }
 
         float zRot = 180.0f;
-        // Example: facing 90 degrees gives angleDiff 90, so the spin is 2.25 turns; the extra
-        // quarter turn makes the avatar end at 180.
+        // Example: facing 90 degrees gives angleDiff 90, so the spin is 2.25 turns (or -1.75
+        // turns the other way); the extra quarter turn makes the avatar end at 180.
         float angleDiff = zRot - avatar.transform.rotation.eulerAngles.y;
 
         iTween.RotateBy(avatar.gameObject, iTween.Hash(
-            "amount", Vector3.up * Mathf.Sign(Random.Range(-1, 2)) * (2.0f + (angleDiff / 360.0f)),  // overspin @ n.n2 per added circle
+            "amount", Vector3.up * (Mathf.Sign(Random.Range(-1, 2)) * 2.0f + (angleDiff / 360.0f)),  // overspin @ n.n2 per added circle
             "time", genderChangeTime, 
             "oncompletetarget", gameObject,
             "oncomplete", "PleaseTornadoStop",

@@ -116,9 +116,9 @@ public class CharacterAvatar : MonoBehaviour {
 	public int legsIndex {
 		get { return _legsIndex; }
 		set {
-			// Legs are only applied to Female. For other genders the stored index is kept
-			// unchanged.
-			if (gender != Gender.Female)
+			// Legs are only applied to Male and Female. For other genders the stored index is
+			// kept unchanged.
+			if (gender != Gender.Female && gender != Gender.Male)
 				return;
 
 			_legsIndex = value;
@@ -558,9 +558,9 @@ public class CharacterAvatar : MonoBehaviour {
 
 			noseIndex = Random.Range(0, Registry.boyNoseWhiteTextures.Length);
 		} else {
-			// Set before gender is applied again. Since SetGender ran earlier, the skirt
-			// visibility chosen here takes effect only on the next SetGender call.
+			// SetGender ran before the skirt was drawn, so it runs again to show it.
 			hasSkirt = (Random.Range(0, 2) == 0);
+			SetGender();
 
 			hairIndex = Random.Range(0, 6);
 

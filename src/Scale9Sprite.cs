@@ -103,7 +103,7 @@ public class Scale9Sprite : MonoBehaviour {
 		widthHeight.x = Mathf.Max(widthHeight.x, 2.0f * borderSize);
 		widthHeight.y = Mathf.Max(widthHeight.y, 2.0f * borderSize);
 		
-		meshFilter.sharedMesh = new Mesh();
+		if(meshFilter.sharedMesh == null) meshFilter.sharedMesh = new Mesh();
 		
 		//caculate vertice
 		float halfWidth = widthHeight.x * 0.5f, halfHeight = widthHeight.y * 0.5f;
@@ -131,26 +131,26 @@ public class Scale9Sprite : MonoBehaviour {
 		const float onethird = 1.0f / 3.0f, twothird = 2.0f / 3.0f;
 		
 		// UVs cut the texture into equal thirds, so the texture's borders must take up a third of
-		// each axis.
-		Vector2[] uv = new Vector2[]{new Vector2(0, 0),
-									 new Vector2(onethird, 0),
-									 new Vector2(twothird, 0),
-									 new Vector2(1, 0),
-									 
-									 new Vector2(0, onethird),
-									 new Vector2(onethird, onethird),
-									 new Vector2(twothird, onethird),
-									 new Vector2(1, onethird),
+		// each axis. The top row of vertices takes the texture's top (v = 1).
+		Vector2[] uv = new Vector2[]{new Vector2(0, 1),
+									 new Vector2(onethird, 1),
+									 new Vector2(twothird, 1),
+									 new Vector2(1, 1),
 									 
 									 new Vector2(0, twothird),
 									 new Vector2(onethird, twothird),
 									 new Vector2(twothird, twothird),
 									 new Vector2(1, twothird),
 									 
-									 new Vector2(0, 1),
-									 new Vector2(onethird, 1),
-									 new Vector2(twothird, 1),
-									 new Vector2(1, 1)};
+									 new Vector2(0, onethird),
+									 new Vector2(onethird, onethird),
+									 new Vector2(twothird, onethird),
+									 new Vector2(1, onethird),
+									 
+									 new Vector2(0, 0),
+									 new Vector2(onethird, 0),
+									 new Vector2(twothird, 0),
+									 new Vector2(1, 0)};
 		
 		Vector3[] normals = new Vector3[vertices.Length];
 		

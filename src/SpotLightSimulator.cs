@@ -152,7 +152,7 @@ public class SpotLightSimulator : MonoBehaviour {
 		
 		}
 		
-		meshFilter.mesh = new Mesh();
+		meshFilter.mesh.Clear();
 		
 		meshFilter.mesh.vertices = vertexes;
 		meshFilter.mesh.normals = normals;

@@ -25,7 +25,7 @@ public class TextBoundsLimiter : MonoBehaviour
 	
 	void LateUpdate() 
 	{
-		if (maxWidth <= 0) { return; }
+		if (maxWidth <= 0 || r == null) { return; }
 		
         // Bounds are axis-aligned in world space, so the rotation is cleared while measuring and
         // restored afterwards.

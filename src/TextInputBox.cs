@@ -15,7 +15,7 @@ public class TextInputBox : MonoBehaviour
     public float    maxWidth;
 	
 	/// <summary>
-	/// Declared for the single box being edited; it is never assigned within this class.
+	/// The single box being edited; a box that loses it ends its edit.
 	/// </summary>
 	private static TextInputBox activeInputBox = null;
     
@@ -48,9 +48,9 @@ public class TextInputBox : MonoBehaviour
 
     void Update()
     {
-        // The press is forgotten once no finger is down, so a tap must start and end on this box
-        // to open editing.
-        if (Input.touches.Length == 0)
+        // The press is forgotten once no finger or mouse button is down, so a tap must start and
+        // end on this box to open editing.
+        if (Input.touches.Length == 0 && !Input.GetMouseButton(0))
             downState = false;
         
 	    if (!editing)
@@ -64,10 +64,11 @@ public class TextInputBox : MonoBehaviour
     public IEnumerator UpdateText()
     {
         editing = true;
+        activeInputBox = this;
         
-        // Polls until the keyboard reports done, is hidden, or is gone. One frame is yielded per
-        // pass.
-        while (TextInputManager.keyboard != null && !TextInputManager.keyboard.done && TouchScreenKeyboard.visible)
+        // Polls until the keyboard reports done, is hidden, or is gone, or another box takes it.
+        // One frame is yielded per pass.
+        while (activeInputBox == this && TextInputManager.keyboard != null && !TextInputManager.keyboard.done && TouchScreenKeyboard.visible)
         {
             // A match is removed from the keyboard's own text, so the user sees the stripped text
             // as well.

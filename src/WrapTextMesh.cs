@@ -48,9 +48,8 @@ public class WrapTextMesh : MonoBehaviour
         
         if (textObject == null)
         {
-            // DestroyImmediate does not stop Awake, so UpdateText still runs here with a null
-            // textObject.
             DestroyImmediate(this);
+            return;
         }
             
         UpdateText();
@@ -86,11 +85,13 @@ public class WrapTextMesh : MonoBehaviour
         int currentRowLenght = 0;
 
         string[] wordsInRow;
+        string separator = " ";
                 
         // Chinese has no spaces between words, so each character is treated as a word and can
-        // wrap.
+        // wrap, joined with no space.
         if (Application.systemLanguage.ToString().ToLower() == "chinese")
         {
+            separator = string.Empty;
             char[] charArray = row.ToCharArray();
 
             wordsInRow = new string[charArray.Length];
@@ -106,22 +107,21 @@ public class WrapTextMesh : MonoBehaviour
         {   
             string trimmedWord = wordsInRow[i].Trim();
 
-            // The first word is kept untrimmed and does not count toward the line length.
+            // The first word is kept untrimmed and counts toward the line length.
             if (i == 0) // this is the first word in the sentence
-                row = wordsInRow[0];
+                currentRowLenght = (row = wordsInRow[0]).Length;
             else
             {
                 // Example: with maxLineChars 35, a 34-character count plus a 4-letter word gives
                 // 39, so the word starts a new line.
-                currentRowLenght += trimmedWord.Length + 1; // 1 for the char added bellow
+                currentRowLenght += trimmedWord.Length + separator.Length; // for the separator added bellow
                 
                 if (currentRowLenght <= maxLineChars)
-                    row = row + " " + trimmedWord;
+                    row = row + separator + trimmedWord;
                 else
                 {
-                    // The count resets to 0, not to the length of the wrapped word, so the new
-                    // line may run past the limit.
-                    currentRowLenght = 0;
+                    // The new line starts with the wrapped word's length.
+                    currentRowLenght = trimmedWord.Length;
                     row = row + "\n" + trimmedWord;
                 }
             }

@@ -113,6 +113,7 @@ public class AvatarTests : GameTest
 	public void PartsTabsAndGenderChangeTheAvatar()
 	{
 		CharacterAvatar av = Open(Male);
+		Assert.Same(Registry.legsTextures[Registry.boyLegsWhiteTextures[4]], av.legs[0].material.mainTexture);	// the last legs of the list
 		Click("UI Root/Categories/CategoryHead");
 		Assert.True(Find("UI Root/Assets/HeadTab").activeSelf);
 		Assert.False(Find("UI Root/Assets/GenderTab").activeSelf);
@@ -142,6 +143,13 @@ public class AvatarTests : GameTest
 		Assert.Same(Registry.headTextures[Registry.girlHeadBlackTextures[3]], av.head[0].material.mainTexture);	// every part refreshed
 		Click("UI Root/Categories/CategoryHair");
 		Assert.Equal((false, true), (Find("UI Root/Assets/HairMaleTab").activeSelf, Find("UI Root/Assets/HairFemaleTab").activeSelf));
+		Click("UI Root/Categories/CategoryGender");
+		for (int i = 0; i < 4; i++) {	// turned by a swipe, it spins either way back to the front
+			Host.Swipe(new Vector2(1000f, 360f), new Vector2(800f, 360f));
+			Click("UI Root/Assets/GenderTab/" + (i % 2 == 0 ? "Male" : "Female"));
+			Host.RunSeconds(2.5f);
+			Assert.Equal(180f, av.transform.eulerAngles.y, 1);
+		}
 	}
 
 	[Fact]

@@ -44,6 +44,7 @@ public class PropsTests : GameTest
 		GameObject note = Find("Props/NoteBoard");
 		TextInputBox box = note.GetComponent<TextInputBox>();
 		TextMesh field = note.GetComponent<TextMesh>();
+		GameObject other = UnityEngine.Object.Instantiate(note) as GameObject;
 		string start = box.text;
 		var done = new List<string>();
 		box.OnTextInputCompleted += done.Add;
@@ -66,6 +67,21 @@ public class PropsTests : GameTest
 		Host.RunFrames(5);
 		Assert.Equal(new[] { typed }, done);
 		Assert.Equal(typed, field.text);
+
+		Action<string> mouse = m => typeof(Input).GetMethod(m, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { Vector2.zero, 0 });
+		mouse("MouseDown");
+		note.SendMessage("OnMouseDown");
+		Host.RunFrames(3);	// a mouse held on a screen without touch
+		mouse("MouseUp");
+		note.SendMessage("OnMouseUp");
+		Assert.True(TouchScreenKeyboard.visible);
+		Host.Click(other);	// another box takes the keyboard: this one's edit ends with its own text
+		Host.Type("zz");
+		Host.RunFrames(2);
+		Host.SubmitKeyboard();
+		Host.RunFrames(5);
+		Assert.Equal(new[] { typed, typed }, done);
+		Assert.Equal((typed, start + "zz"), (box.text, other.GetComponent<TextInputBox>().text));
 	}
 
 	[Fact]
@@ -73,7 +89,7 @@ public class PropsTests : GameTest
 	{
 		BootToMainScreen();
 		TextMesh sign = Get<TextMesh>("Props/WelcomeSign");
-		Assert.Equal("Benvenuto nel negozio!\nTocca Gioca per aprire\nle porte ai clienti", sign.text);	// $NL$, then 18 characters a line
+		Assert.Equal("Benvenuto nel\nnegozio!\nTocca Gioca per\naprire le porte ai\nclienti", sign.text);	// $NL$, then 18 characters a line
 		float width = sign.GetComponent<Renderer>().bounds.size.x;
 		Assert.True(width <= 2.5f && width > 2.5f * 0.95f, "width " + width);
 		Assert.True(sign.transform.localScale.x < 1f);
@@ -85,10 +101,14 @@ public class PropsTests : GameTest
 		WrapTextMesh wrap = Text("").gameObject.AddComponent<WrapTextMesh>();
 		wrap.maxLineChars = 10;
 		wrap.UpdateText("aa bb cc dd ee$NL$$NL$x");
-		Assert.Equal("aa bb cc dd\nee\nx", wrap.text);	// the first word is not counted; empty rows go
+		Assert.Equal("aa bb cc\ndd ee\nx", wrap.text);	// the first word counts; empty rows go
 		wrap.maxLineChars = 5;
-		wrap.UpdateText("longfirstword a bbbb cccc dd");
-		Assert.Equal("longfirstword a\nbbbb cccc\ndd", wrap.text);	// a wrapped word is not counted: its line runs past
+		wrap.UpdateText("longfirstword a bbbb cc dd");
+		Assert.Equal("longfirstword\na\nbbbb\ncc dd", wrap.text);	// a wrapped word counts on its new line
+		Environment.SetEnvironmentVariable("GAME_LANGUAGE", "Chinese");
+		try { wrap.maxLineChars = 3; wrap.UpdateText("你好世界"); }
+		finally { Environment.SetEnvironmentVariable("GAME_LANGUAGE", null); }
+		Assert.Equal("你好世\n界", wrap.text);	// a character a word, with no spaces
 	}
 
 	[Fact]
@@ -115,6 +135,7 @@ public class PropsTests : GameTest
 		Assert.Equal((16, 54), (m.vertices.Length, m.triangles.Length));
 		Assert.Equal((new Vector3(-1.5f, 0.5f), new Vector3(-1.3f, 0.3f), new Vector3(1.5f, -0.5f)), (m.vertices[0], m.vertices[5], m.vertices[15]));
 		Assert.Same(board.scale9Texture, board.GetComponent<Renderer>().sharedMaterial.mainTexture);
+		Assert.Equal((new Vector2(0f, 1f), new Vector2(1f, 0f)), (m.uv[0], m.uv[15]));	// the top row takes the texture's top
 		(board.widthHeight, board.borderSize) = (new Vector2(0.2f, 2f), 0.3f);	// narrower than two borders: widened
 		Host.RunFrames(1);
 		m = board.GetComponent<MeshFilter>().sharedMesh;
@@ -134,6 +155,7 @@ public class PropsTests : GameTest
 		Assert.Equal((24, 72), (ring.vertices.Length, ring.triangles.Length));
 		spot.target.position = new Vector3(-1f, 0.5f, 5f);
 		Host.RunFrames(30);
+		Assert.Same(ring, spot.GetComponent<MeshFilter>().mesh);	// rebuilt in place, no new mesh each frame
 		Vector3 v = cam.WorldToViewportPoint(spot.target.position);
 		Vector3 at = cam.ViewportToWorldPoint(new Vector3(v.x, v.y, cam.nearClipPlane * 1.05f));
 		Assert.True(Vector3.Distance(at, spot.transform.position) < 0.001f, spot.transform.position + " vs " + at);

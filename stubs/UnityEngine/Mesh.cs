@@ -9,6 +9,7 @@ public class Mesh : Object {
 	public int[] triangles = new int[0];
 	public Bounds bounds;
 
+	public void Clear() { _vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; RecalculateBounds(); }
 	public Vector3[] vertices { get { return (Vector3[])_vertices.Clone(); } set { _vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
 	void RecalculateBounds() {
 		bounds = new Bounds(_vertices.Length > 0 ? _vertices[0] : Vector3.zero, Vector3.zero);
