@@ -28,10 +28,11 @@ public class AchievementMgr : MonoBehaviour
 
     public void UnlockAchievement(AchievementsV0 achievement, float delay)
     {
-        // The delay is shared by all callers. Another unlock started before this one reads it can
-        // take it or reset it.
+        // The delay is shared: the unlock reads it as it starts, then it is cleared so a later
+        // plain unlock does not wait.
         tempDelay = delay;
         UnlockAchievement(achievement);
+        tempDelay = -1.0f;
     }
 
     public void UnlockAchievement(AchievementsV0 achievement)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 public class LoadingManager : MonoBehaviour
@@ -26,9 +27,9 @@ public class LoadingManager : MonoBehaviour
             yield break;
         }
 
-        // Shuffles the loaders with a random comparer, so each start loads content in a different
+        // Shuffles the loaders by a random key each, so each start loads content in a different
         // order.
-        Array.Sort(loaders, (RegistryLoader a, RegistryLoader b) => UnityEngine.Random.Range(-1, 2));
+        loaders = loaders.OrderBy(l => UnityEngine.Random.value).ToArray();
         levelLoad = Application.LoadLevelAsync(1);
         // Holds the scene at 0.9 progress until every loader has finished.
         levelLoad.allowSceneActivation = false;

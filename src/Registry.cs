@@ -223,9 +223,8 @@ public static class Registry {
         // Stored as 0 or 1; any nonzero value reads back as true. A missing key gives 0, so a
         // fresh install starts with the first tutorial not done.
         Registry._firstTutorialDone = PlayerPrefs.GetInt(Registry.PREF_FIRST_TUTORIAL, 0) != 0;
-        // A missing key gives 0, so on a fresh install this overwrites the field's initial true
-        // with false.
-        Registry._showTutorial = PlayerPrefs.GetInt(Registry.PREF_SHOW_TUTORIAL, 0) != 0;
+        // A missing key gives 1, which matches the field's initial true on a fresh install.
+        Registry._showTutorial = PlayerPrefs.GetInt(Registry.PREF_SHOW_TUTORIAL, 1) != 0;
         Registry._shortMessages = PlayerPrefs.GetInt(Registry.PREF_SHORT_MESSAGES, 0) != 0;
         // A missing key gives 1, which matches the field's initial full volume.
         Registry._savedMusicVolume = PlayerPrefs.GetFloat(Registry.PREF_MUSIC_VOLUME, 1f);

@@ -360,9 +360,8 @@ public class UserDataSync : MonoBehaviour
 
     public void FbSignUp(string username, string email, string fbID, string fbToken, Action<bool, string> callback = null)
     {
-        // The pattern here runs on the email, not the username. Because it is unanchored it passes
-        // on any run of three allowed characters.
-        if (!Utils.CheckEMail(email) || !Regex.IsMatch(email, @"[a-zA-Z0-9-_]{3,}"))
+        // The username pattern is unanchored, so it passes on any run of three allowed characters.
+        if (!Utils.CheckEMail(email) || !Regex.IsMatch(username, @"[a-zA-Z0-9-_]{3,}"))
         {
             if (callback != null)
                 callback(false, "[FB_SIGNUP] Errore: Il formato della email non è valido.");
@@ -389,8 +388,8 @@ public class UserDataSync : MonoBehaviour
 
     public void FbLogin(string fbID, string fbToken, string email, Action<bool, bool> callback)
     {
-        // The check runs on the stored username, not on any argument.
-        if (!Regex.IsMatch(username, @"[a-zA-Z0-9-_]{3,}"))
+        // The check runs on the email that is sent, as Login's runs on its name.
+        if (!Regex.IsMatch(email, @"[a-zA-Z0-9-_]{3,}"))
         {
             if (callback != null)
                 callback(false, false);
@@ -628,9 +627,7 @@ public class UserDataSync : MonoBehaviour
 		{
 			yield return www;
 
-            // The login endpoints treat any text containing "err" as a failure, which is a broader
-            // test than the "error" used elsewhere.
-            if (!www.isDone || !string.IsNullOrEmpty(www.error) || www.text.ToLower().Contains("err"))
+            if (!www.isDone || !string.IsNullOrEmpty(www.error) || www.text.ToLower().Contains("error"))
             {
                 if (callback != null)
                     callback(false, false);
@@ -676,9 +673,7 @@ public class UserDataSync : MonoBehaviour
 
         // compose api request
         var form = new WWWForm();
-        // This reads the current username property, which LogOut just emptied, so the email
-        // argument is never sent.
-        form.AddField("email", username);
+        form.AddField("email", email);
         form.AddField("fbID", fbID);
         form.AddField("short_lived_token", fb_short_lived_token);
 
@@ -687,7 +682,7 @@ public class UserDataSync : MonoBehaviour
         {
             yield return www;
 
-            if (!www.isDone || !string.IsNullOrEmpty(www.error) || www.text.ToLower().Contains("err"))
+            if (!www.isDone || !string.IsNullOrEmpty(www.error) || www.text.ToLower().Contains("error"))
             {
                 if (callback != null)
                     callback(false, false);
@@ -731,16 +726,18 @@ public class UserDataSync : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(imgUrl))
         {
-            var www = new WWW(imgUrl);
-            yield return www;
+            using (var www = new WWW(imgUrl))
+            {
+                yield return www;
 
-            if (!www.isDone || !string.IsNullOrEmpty(www.error))
-                yield break;
+                if (!www.isDone || !string.IsNullOrEmpty(www.error))
+                    yield break;
 
-            fbProfilePic = www.texture;
+                fbProfilePic = www.texture;
 
-            if (fbProfilePic != null)
-                Utils.WriteAllBytes(fbProfilePic_LocalPath, fbProfilePic.EncodeToPNG());
+                if (fbProfilePic != null)
+                    Utils.WriteAllBytes(fbProfilePic_LocalPath, fbProfilePic.EncodeToPNG());
+            }
         }
         else
             yield break;
@@ -987,8 +984,8 @@ public class UserDataSync : MonoBehaviour
             yield return www;
 
             var retval = new LeaderboardEntry[0];
-            // operazione fallita, return empty leaderboard
-            if (!www.isDone || !string.IsNullOrEmpty(www.error) || www.text.ToLower().Contains("non"))
+            // operazione fallita (a message, not a list), return empty leaderboard
+            if (!www.isDone || !string.IsNullOrEmpty(www.error) || !www.text.TrimStart().StartsWith("["))
             {
                 if (callback != null)
                     callback(retval);
@@ -1000,8 +997,7 @@ public class UserDataSync : MonoBehaviour
 
             var response = Json.Deserialize(www.text) as IList;
 
-            // A non-list response makes response null, and the exception escapes the coroutine
-            // with no callback. MiniJSON returns integers as long, hence the double cast.
+            // MiniJSON returns integers as long, hence the double cast.
             retval = new LeaderboardEntry[response.Count];
 
             for (int i = 0; i < retval.Length; ++i)
@@ -1028,10 +1024,12 @@ public class UserDataSync : MonoBehaviour
 		
 		// Connectivity means this single page could be fetched without error. It says nothing
 		// about the game backend.
-		var www = new WWW ("http://www.google.it");
-		yield return www;
+		using (var www = new WWW ("http://www.google.it"))
+		{
+			yield return www;
 		
-		isConnected = www.isDone && string.IsNullOrEmpty(www.error);
+			isConnected = www.isDone && string.IsNullOrEmpty(www.error);
+		}
 		
 		if (callback != null)
 			callback (isConnected);

@@ -13,11 +13,12 @@ public class AccountTests : GameTest, IDisposable
 	static readonly HttpClient http = new HttpClient();
 	readonly string before = Environment.GetEnvironmentVariable("GAME_WWW_REDIRECT"), url;
 	readonly IDisposable server;
+	readonly System.Collections.Concurrent.ConcurrentQueue<string> requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
 	public AccountTests()
 	{
 		int port = FreePort();
-		server = GameBackend.Backend.Start(port);
+		server = GameBackend.Backend.Start(port, requests.Enqueue);
 		Redirect(url = "http://127.0.0.1:" + port + "/");
 	}
 
@@ -37,7 +38,7 @@ public class AccountTests : GameTest, IDisposable
 	}
 	static bool SignUp(string name, string mail) { return Call<bool>(cb => A.SignUp(name, mail, (ok, _) => cb(ok))); }
 	static bool FbSignUp(string name, string mail, string fbID) { return Call<bool>(cb => A.FbSignUp(name, mail, fbID, "t", (ok, _) => cb(ok))); }
-	static bool FbLogin(string fbID) { return Call<bool>(cb => A.FbLogin(fbID, "t", "", (ok, _) => cb(ok))); }
+	static bool FbLogin(string fbID) { return Call<bool>(cb => A.FbLogin(fbID, "t", "bob@example.com", (ok, _) => cb(ok))); }
 	static void Sync() { Call<bool>(cb => A.Sync(() => cb(true))); }
 	string Post(string page, string form)
 	{
@@ -106,6 +107,11 @@ public class AccountTests : GameTest, IDisposable
 		Assert.False(Call<bool>(cb => A.FbSignUp("carl", "carl@example.com", "fb1", "t", (ok, m) => { msg = m; cb(ok); })));
 		Assert.Matches(@"^\d{3}\|", msg);
 		Assert.False(A.logged);
+		Assert.True(SignUp("terry", "terry@example.com"));
+		A.LogOut();
+		Assert.True(Call<bool>(cb => A.Login("terry", (ok, _) => cb(ok))));	// "err" in a name is no error
+		Assert.True(SignUp("nonno", "nonno@example.com"));
+		Assert.Equal(4, Call<LeaderboardEntry[]>(A.Leaderboard).Length);	// nor is "non"
 	}
 
 	[Fact]
@@ -114,7 +120,9 @@ public class AccountTests : GameTest, IDisposable
 		Assert.True(FbSignUp("bob", "bob@example.com", "fb42"));
 		Assert.True(A.fb_logged);
 		Assert.Equal("fb42", Call<LeaderboardEntry[]>(A.FacebookLeaderboard).Single().fb_id);
+		A.LogOut();	// no user stored, as on a first launch
 		Assert.True(FbLogin("fb42"));
+		Assert.Contains(requests, r => r.StartsWith("POST /login.php [email=bob%40example.com&fbID=fb42"));
 		Assert.Equal(("bob", "fb42"), (A.username, A.fbID));
 		Assert.True(Call<bool>(cb => A.FbUnlink((ok, _) => cb(ok))));
 		Assert.True(A.logged);

@@ -10,6 +10,9 @@ public class SettingsTests : GameTest
 	[Fact]
 	public void ValuesRoundTripEncrypted()
 	{
+		var fresh = new System.Runtime.Loader.AssemblyLoadContext("fresh install", true);	// a first start: the game's statics new, no prefs saved
+		Assert.True((bool)fresh.LoadFromAssemblyPath(typeof(Registry).Assembly.Location).GetType("Registry").GetProperty("showTutorial").GetValue(null));
+		fresh.Unload();
 		var was = (Registry.savedMusicVolume, Registry.savedSFXVolume, Registry.showTutorial, Registry.shortMessages, Registry.totalGames, Registry.thievesStopped);
 		float music = was.savedMusicVolume == 0.25f ? 0.5f : 0.25f;
 		Registry.savedMusicVolume = music;
