@@ -1,4 +1,4 @@
-// J21: the online account (UserDataSync) against the server stand-in started on a free loopback port.
+// The online account (UserDataSync) against the server stand-in started on a free loopback port.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// J6 avatar creation screen, J7 parts/colours/tabs/gender/rotation/blink, J8 the avatar model.
+// The avatar creation screen, its parts/colours/tabs/gender/rotation/blink, and the avatar model.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// J12's rules: a sale scores Perfect / Good / Bad by how the proposal matches and the attempts the
+// The dialogue's rules: a sale scores Perfect / Good / Bad by how the proposal matches and the attempts the
 // customer's difficulty leaves; questions run out into the "no more details" reply.
 using System;
 using System.Linq;

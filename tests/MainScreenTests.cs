@@ -1,4 +1,4 @@
-// J3 main screen, J4 settings popup, J21's login sign, J20 achievements.
+// The main screen, its settings popup, the login sign and the achievements.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,5 +1,5 @@
-// The main screen's props and helpers: J23 localized labels, J24 text input box, J25 text fitting,
-// J26 built meshes, J27 scene animation and props, J28 small helpers.
+// The main screen's props and helpers: localized labels, text input box, text fitting,
+// built meshes, scene animation and props, small helpers.
 using System;
 using System.Collections.Generic;
 using System.Linq;

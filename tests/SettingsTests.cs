@@ -1,4 +1,4 @@
-// J5: saved settings and statistics, kept by Registry in the game's encrypted PlayerPrefs.
+// Saved settings and statistics, kept by Registry in the game's encrypted PlayerPrefs.
 using System;
 using System.IO;
 using System.Text;

@@ -1,5 +1,5 @@
-// J1 start-up loading (LoadingManager, RegistryLoader, Device.ParseData), J2 scene changes (SceneLoader,
-// LoadingAnim), J22 analytics (GameAnalyticsManager).
+// Start-up loading (LoadingManager, RegistryLoader, Device.ParseData), scene changes (SceneLoader,
+// LoadingAnim), analytics (GameAnalyticsManager).
 using System;
 using System.Collections.Generic;
 using System.IO;

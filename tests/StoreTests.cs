@@ -1,4 +1,4 @@
-// J9-J19: the Store scene as the start reaches it (boot, main screen, Play), then the queue's rules.
+// The Store scene as the start reaches it (boot, main screen, Play), then the queue's rules.
 using System;
 using System.IO;
 using System.Linq;
