@@ -100,15 +100,15 @@ public class AvatarColorToggle : MonoBehaviour
             else
             {
                 Color col = GetComponent<UIButton>().defaultColor;
-                // Despite the names, these are absolute channel differences. All three must be
+                // These are absolute channel differences. All three must be
                 // under 0.05; alpha is ignored.
-                float rSqrDist = Mathf.Abs(col.r - c.r);
-                float gSqrDist = Mathf.Abs(col.g - c.g);
-                float bSqrDist = Mathf.Abs(col.b - c.b);
+                float rDiff = Mathf.Abs(col.r - c.r);
+                float gDiff = Mathf.Abs(col.g - c.g);
+                float bDiff = Mathf.Abs(col.b - c.b);
                 
-                if (rSqrDist < colorTolerance 
-                 && gSqrDist < colorTolerance
-                 && bSqrDist < colorTolerance)
+                if (rDiff < colorTolerance 
+                 && gDiff < colorTolerance
+                 && bDiff < colorTolerance)
                 {
                     colorToggle.value = true;
                 }

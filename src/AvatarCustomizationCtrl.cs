@@ -190,14 +190,14 @@ public class AvatarCustomizationCtrl : MonoBehaviour
         else if (uiRoot != null && invalidAvatarName != null)
         {
             // An empty or blank name shows the error popup under the UI root instead of saving.
-            Transform obj = (Instantiate(invalidAvatarName) as UIPopUpHandler).transform;
+            Transform popup = (Instantiate(invalidAvatarName) as UIPopUpHandler).transform;
 
             // Player UI component as a parent
-            obj.parent = uiRoot.transform;
+            popup.parent = uiRoot.transform;
             // Reset after parenting so the popup sits at the root's origin with unit scale.
-            obj.localPosition = Vector3.zero;
-            obj.localScale = Vector3.one;
-            obj.localRotation = Quaternion.identity;
+            popup.localPosition = Vector3.zero;
+            popup.localScale = Vector3.one;
+            popup.localRotation = Quaternion.identity;
         }
     }
 

@@ -74,11 +74,11 @@ public class PausePopup : MonoBehaviour
 
 		// The dimming overlay's button is made almost invisible (alpha 1/255) in every state, so
 		// it still blocks clicks but shows no tint over the pause menu.
-		settingsPopupInstance = settingsPopupInstance.FindChild("Obscuration");
+		Transform obscuration = settingsPopupInstance.FindChild("Obscuration");
 
-		if(settingsPopupInstance != null)
+		if(obscuration != null)
 		{
-			UIButton button  = settingsPopupInstance.GetComponentInChildren<UIButton>();
+			UIButton button  = obscuration.GetComponentInChildren<UIButton>();
 			
 			Color col = button.defaultColor;
 			col.a = 1f / 255f;
@@ -109,9 +109,8 @@ public class PausePopup : MonoBehaviour
 
 		YesNoDialog yesNoDialogInstance = Instantiate(exitConfirmDialog) as YesNoDialog;
 		yesNoDialogInstance.save = saveChanges;
-		Transform trans = yesNoDialogInstance.transform;
 		
-		ParentToUiRoot(trans);
+		ParentToUiRoot(yesNoDialogInstance.transform);
 
 		return yesNoDialogInstance;
 	}

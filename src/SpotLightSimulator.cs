@@ -83,7 +83,7 @@ public class SpotLightSimulator : MonoBehaviour {
 		}
 		
 		adaptiveCircumferencePoints = 
-			useAdaptiveCircumferencePoints? (int)Mathf.Lerp((float)(circumferencePoints / 2), (float)circumferencePoints, aperture) : circumferencePoints;
+			useAdaptiveCircumferencePoints? (int)Mathf.Lerp(circumferencePoints / 2, circumferencePoints, aperture) : circumferencePoints;
 		
 		// The radius is the viewport diagonal at just past the near plane, times 1.5, so the outer
 		// ring always covers the screen.
@@ -108,7 +108,7 @@ public class SpotLightSimulator : MonoBehaviour {
 		float angle = 0f;
 		Vector3 cache = new Vector3(1,1,0);
 		int indice = 0;
-		int innerIndice = 0;
+		int triangleStart = 0;
 		for(int i = 0; i < adaptiveCircumferencePoints; i++) {
 			
 			indice = i * 2;
@@ -127,27 +127,27 @@ public class SpotLightSimulator : MonoBehaviour {
 			if(i == 0)
 				continue;
 			
-			innerIndice = (i - 1) * 6;
+			triangleStart = (i - 1) * 6;
 			
 			
-			indices[innerIndice] = indice + 1;
-			indices[innerIndice + 1] = indice - 2;
-			indices[innerIndice + 2] = indice - 1;
-			indices[innerIndice + 3] = indice + 1;
-			indices[innerIndice + 4] = indice;
-			indices[innerIndice + 5] = indice - 2;
+			indices[triangleStart] = indice + 1;
+			indices[triangleStart + 1] = indice - 2;
+			indices[triangleStart + 2] = indice - 1;
+			indices[triangleStart + 3] = indice + 1;
+			indices[triangleStart + 4] = indice;
+			indices[triangleStart + 5] = indice - 2;
 			
 			
 			
 			if(i < adaptiveCircumferencePoints - 1)
 				continue;
 			
-			indices[innerIndice + 6] = 1;
-			indices[innerIndice + 7] = indice;
-			indices[innerIndice + 8] = indice + 1;
-			indices[innerIndice + 9] = 1;
-			indices[innerIndice + 10] = 0;
-			indices[innerIndice + 11] = indice;
+			indices[triangleStart + 6] = 1;
+			indices[triangleStart + 7] = indice;
+			indices[triangleStart + 8] = indice + 1;
+			indices[triangleStart + 9] = 1;
+			indices[triangleStart + 10] = 0;
+			indices[triangleStart + 11] = indice;
 			
 		
 		}

@@ -65,9 +65,9 @@ public class TotalBounds : MonoBehaviour
         AddChildrenToBounds(transform);
     }
 
-    private void AddChildrenToBounds(Transform child)
+    private void AddChildrenToBounds(Transform parent)
     {
-        foreach(Transform t in child)
+        foreach(Transform t in parent)
         {
             if (t.renderer)
             {

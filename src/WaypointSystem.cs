@@ -314,17 +314,17 @@ public class WaypointSystem : MonoBehaviour
     {
 	    int nearestNode = -1;
 	    // Starting from infinity means the first waypoint always becomes the nearest.
-	    float near1 = cacheF = float.PositiveInfinity;
+	    float nearestDistance = cacheF = float.PositiveInfinity;
 
 	    for (int i = 0; i < Registry.storeWaypoints.Length; i++)
         {
-            if ((cacheF = Vector3.Distance(Registry.storeWaypoints[i], position)) < near1)
+            if ((cacheF = Vector3.Distance(Registry.storeWaypoints[i], position)) < nearestDistance)
             {
 			    nearestNode = i;
-			    near1 = cacheF;
+			    nearestDistance = cacheF;
                 // The first waypoint closer than NEIGHBOURHOOD ends the scan, even if a later one
                 // is closer.
-                if (near1 < NEIGHBOURHOOD)
+                if (nearestDistance < NEIGHBOURHOOD)
                     break;
 		    }
 	    }
