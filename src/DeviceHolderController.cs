@@ -38,8 +38,7 @@ public class DeviceHolderController : MonoBehaviour {
     public void OnClick()
     {
         // Relies on an object named "DialogueController" with a DialogueSystem in the scene.
-        GameObject handler = GameObject.Find("DialogueController");
-        handler.GetComponent<DialogueSystem>().OnDeviceSelected(deviceReference);
+        GameObject.Find("DialogueController").GetComponent<DialogueSystem>().OnDeviceSelected(deviceReference);
     }
 
     /// <summary>

@@ -966,7 +966,7 @@ public class DialogueSystem : MonoBehaviour
         // Hard customers have a single proposal, which would make the divisor zero, so they always
         // get the full proposal modifier. The first proposal costs nothing: with proposalUsed 1
         // the modifier is 1.
-        var proposalModifier = proposalsMax > 1 ? 1f - ((((float)proposalUsed - 1f))/(proposalsMax - 1)) : 1f;
+        var proposalModifier = proposalsMax > 1 ? 1f - (((proposalUsed - 1f))/(proposalsMax - 1)) : 1f;
 
         // The modifier ranges from 0.5 with every question used and the last proposal, up to 1.0
         // with no questions and the first proposal. Weights are 20% questions and 30% proposals.
@@ -1961,13 +1961,13 @@ public class DialogueSystem : MonoBehaviour
     /// A '|' in a sentence splits it into separate caption pages, and each page needs its own
     /// click. Text without '|' becomes exactly one page.
     /// </summary>
-    private void AddCaptionTextToPendingDialogue(string n, string fullText)
+    private void AddCaptionTextToPendingDialogue(string speakerName, string fullText)
     {
         var texts = fullText.Split('|');
 
         for(var i = 0; i < texts.Length; i++)
         {
-            pendingDialogueSteps.Add(new DialogueSteps{state = DialogueState.WriteText, phraseParameter = new DialoguePhrase{name = n, text = texts[i]}, waitUntilCompleted = true});
+            pendingDialogueSteps.Add(new DialogueSteps{state = DialogueState.WriteText, phraseParameter = new DialoguePhrase{name = speakerName, text = texts[i]}, waitUntilCompleted = true});
         }
     }
 }

@@ -110,7 +110,7 @@ public class StoreDevicesManager : MonoBehaviour
 			{
 				// Scales from -50 at the threshold to -100 when all are gone, e.g. 10 stands with
 				// 6 missing gives -10*(1+3/7)*5, about -71.
-				StoreManager.instance.scoreUI.SetHappyness((int)((DAMAGE_AMOUNT) * (1F + (float)(loss - (float)DAMAGE_TRESHOLD) / Mathf.Max(1F, devicesCount - (float)DAMAGE_TRESHOLD)) * 5));
+				StoreManager.instance.scoreUI.SetHappyness((int)((DAMAGE_AMOUNT) * (1F + (loss - (float)DAMAGE_TRESHOLD) / Mathf.Max(1F, devicesCount - (float)DAMAGE_TRESHOLD)) * 5));
 			}
 		}
 	}

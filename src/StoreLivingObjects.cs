@@ -292,7 +292,7 @@ public class StoreLivingObjects : MonoBehaviour {
 				// After more than 3 customers and more than 25 time units of play, each pass has a
 				// 1 in 15 chance of a special visitor. If both specials are already alive, a
 				// regular shopper spawns instead.
-				if (customersManaged > 3 && StoreManager.instance.playTime > 25 && UnityEngine.Random.Range(0, 15) == 0) {
+				if (customersManaged > Registry.SPECIAL_EVENT_CUSTOMERS && StoreManager.instance.playTime > Registry.SPECIAL_EVENT_INTERVAL && UnityEngine.Random.Range(0, 15) == 0) {
 					
 					int stinkyOrThief = UnityEngine.Random.Range(0, 2);
 					if (stinkyOrThief == 0) {

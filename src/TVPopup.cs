@@ -287,7 +287,7 @@ public class TVPopup : MonoBehaviour
 			case IconTypes.SophisticatedDesign:
 				iconDescription = LocalizationService.GetString("legendDesign");
 				iconName = "icon_design";
-				bgCol = bgCol = new Color(24f / 255f, 175f / 255f, 164f / 255f);
+				bgCol = new Color(24f / 255f, 175f / 255f, 164f / 255f);
 				break;
 			case IconTypes.Lightweight:
 				iconDescription = LocalizationService.GetString("legendLightweight");

@@ -81,11 +81,11 @@ public class Walker : MonoBehaviour
 			if( _tappable == null )
 			{
 				Collider[] cols									= GetComponentsInChildren<Collider>();
-				int controlsMask								= LayerMask.NameToLayer("InputControls");
+				int controlsLayer								= LayerMask.NameToLayer("InputControls");
 				
 				foreach( Collider c in cols )
 				{
-					if( c.gameObject.layer == controlsMask )
+					if( c.gameObject.layer == controlsLayer )
 					{
 						_tappable								= c;
 						break;
@@ -288,7 +288,7 @@ public class Walker : MonoBehaviour
 		// Stack.ToArray lists the last push first, so the walk runs in reverse push order: x=10
 		// beside the spawn point (only when x < 8.3), then the entry point's row at x=10, then the
 		// entry point itself.
-		cacheV3												= Registry.storeWaypoints[t.position.z > 0f ? 71 : 84];
+		cacheV3												= Registry.storeWaypoints[t.position.z > 0f ? WaypointSystem.EXIT[0] : WaypointSystem.EXIT[1]];
 		
 		Stack<Vector3> path									= new Stack<Vector3>();
 		path.Push(cacheV3);
@@ -508,15 +508,15 @@ public class Walker : MonoBehaviour
 										{
 											RaycastHit[] cols		= Physics.RaycastAll(new Ray(t.position + Vector3.up, Vector3.down), 2f, 1<<LayerMask.NameToLayer("InputControls"));
 											
-											bool can				= false;
+											bool stinkFound			= false;
 											for( int i=0; i<cols.Length; ++i )
 											{
-												can					|= cols[i].collider.tag == "Stink";
+												stinkFound			|= cols[i].collider.tag == "Stink";
 											}
 											
-											if( !can )
+											if( !stinkFound )
 											{
-												GameObject go		= Instantiate(stinkDrop, t.position, Quaternion.identity) as GameObject;
+												Instantiate(stinkDrop, t.position, Quaternion.identity);
 											}
 										}
 									}
